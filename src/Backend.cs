@@ -127,14 +127,14 @@ namespace Clutter {
 
 		private static void OverridePreParse (GLib.GType gtype)
 		{
-			OverridePreParse (gtype, PreParseVMCallback);
+			OverridePreParseSlot (gtype, PreParseVMCallback);
 		}
 
 		/// <summary>
 		/// Read-modify-write of the class struct: only the PreParse slot changes, the other slots
 		/// go back as they were read.
 		/// </summary>
-		private static void OverridePreParse (GLib.GType gtype, PreParseNativeDelegate callback)
+		private static void OverridePreParseSlot (GLib.GType gtype, PreParseNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.PreParse = callback;
@@ -199,10 +199,10 @@ namespace Clutter {
 
 		private static void OverridePostParse (GLib.GType gtype)
 		{
-			OverridePostParse (gtype, PostParseVMCallback);
+			OverridePostParseSlot (gtype, PostParseVMCallback);
 		}
 
-		private static void OverridePostParse (GLib.GType gtype, PostParseNativeDelegate callback)
+		private static void OverridePostParseSlot (GLib.GType gtype, PostParseNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.PostParse = callback;
@@ -249,10 +249,10 @@ namespace Clutter {
 
 		private static void OverrideCreateStage (GLib.GType gtype)
 		{
-			OverrideCreateStage (gtype, CreateStageVMCallback);
+			OverrideCreateStageSlot (gtype, CreateStageVMCallback);
 		}
 
-		private static void OverrideCreateStage (GLib.GType gtype, CreateStageNativeDelegate callback)
+		private static void OverrideCreateStageSlot (GLib.GType gtype, CreateStageNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.CreateStage = callback;
@@ -307,10 +307,10 @@ namespace Clutter {
 
 		private static void OverrideInitEvents (GLib.GType gtype)
 		{
-			OverrideInitEvents (gtype, InitEventsVMCallback);
+			OverrideInitEventsSlot (gtype, InitEventsVMCallback);
 		}
 
-		private static void OverrideInitEvents (GLib.GType gtype, InitEventsNativeDelegate callback)
+		private static void OverrideInitEventsSlot (GLib.GType gtype, InitEventsNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.InitEvents = callback;
@@ -355,10 +355,10 @@ namespace Clutter {
 
 		private static void OverrideInitFeatures (GLib.GType gtype)
 		{
-			OverrideInitFeatures (gtype, InitFeaturesVMCallback);
+			OverrideInitFeaturesSlot (gtype, InitFeaturesVMCallback);
 		}
 
-		private static void OverrideInitFeatures (GLib.GType gtype, InitFeaturesNativeDelegate callback)
+		private static void OverrideInitFeaturesSlot (GLib.GType gtype, InitFeaturesNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.InitFeatures = callback;
@@ -399,10 +399,10 @@ namespace Clutter {
 
 		private static void OverrideGetFeatures (GLib.GType gtype)
 		{
-			OverrideGetFeatures (gtype, GetFeaturesVMCallback);
+			OverrideGetFeaturesSlot (gtype, GetFeaturesVMCallback);
 		}
 
-		private static void OverrideGetFeatures (GLib.GType gtype, GetFeaturesNativeDelegate callback)
+		private static void OverrideGetFeaturesSlot (GLib.GType gtype, GetFeaturesNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.GetFeatures = callback;
@@ -451,10 +451,10 @@ namespace Clutter {
 
 		private static void OverrideRedraw (GLib.GType gtype)
 		{
-			OverrideRedraw (gtype, RedrawVMCallback);
+			OverrideRedrawSlot (gtype, RedrawVMCallback);
 		}
 
-		private static void OverrideRedraw (GLib.GType gtype, RedrawNativeDelegate callback)
+		private static void OverrideRedrawSlot (GLib.GType gtype, RedrawNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.Redraw = callback;
@@ -495,10 +495,10 @@ namespace Clutter {
 
 		private static void OverrideCreateContext (GLib.GType gtype)
 		{
-			OverrideCreateContext (gtype, CreateContextVMCallback);
+			OverrideCreateContextSlot (gtype, CreateContextVMCallback);
 		}
 
-		private static void OverrideCreateContext (GLib.GType gtype, CreateContextNativeDelegate callback)
+		private static void OverrideCreateContextSlot (GLib.GType gtype, CreateContextNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.CreateContext = callback;
@@ -545,10 +545,10 @@ namespace Clutter {
 
 		private static void OverrideEnsureContext (GLib.GType gtype)
 		{
-			OverrideEnsureContext (gtype, EnsureContextVMCallback);
+			OverrideEnsureContextSlot (gtype, EnsureContextVMCallback);
 		}
 
-		private static void OverrideEnsureContext (GLib.GType gtype, EnsureContextNativeDelegate callback)
+		private static void OverrideEnsureContextSlot (GLib.GType gtype, EnsureContextNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.EnsureContext = callback;
@@ -589,10 +589,10 @@ namespace Clutter {
 
 		private static void OverrideResolutionChanged (GLib.GType gtype)
 		{
-			OverrideResolutionChanged (gtype, ResolutionChangedVMCallback);
+			OverrideResolutionChangedSlot (gtype, ResolutionChangedVMCallback);
 		}
 
-		private static void OverrideResolutionChanged (GLib.GType gtype, ResolutionChangedNativeDelegate callback)
+		private static void OverrideResolutionChangedSlot (GLib.GType gtype, ResolutionChangedNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.ResolutionChanged = callback;
@@ -633,10 +633,10 @@ namespace Clutter {
 
 		private static void OverrideFontChanged (GLib.GType gtype)
 		{
-			OverrideFontChanged (gtype, FontChangedVMCallback);
+			OverrideFontChangedSlot (gtype, FontChangedVMCallback);
 		}
 
-		private static void OverrideFontChanged (GLib.GType gtype, FontChangedNativeDelegate callback)
+		private static void OverrideFontChangedSlot (GLib.GType gtype, FontChangedNativeDelegate callback)
 		{
 			ClutterBackendClass class_iface = GetClassStruct (gtype, false);
 			class_iface.FontChanged = callback;

@@ -55,10 +55,10 @@ namespace Clutter {
 
 		private static void OverrideAlphaNotify (GLib.GType gtype)
 		{
-			OverrideAlphaNotify (gtype, AlphaNotifyVMCallback);
+			OverrideAlphaNotifySlot (gtype, AlphaNotifyVMCallback);
 		}
 
-		private static void OverrideAlphaNotify (GLib.GType gtype, AlphaNotifyNativeDelegate callback)
+		private static void OverrideAlphaNotifySlot (GLib.GType gtype, AlphaNotifyNativeDelegate callback)
 		{
 			// Reads uncached so the write-back starts from the type's current struct; only the
 			// AlphaNotify slot is replaced before the whole struct is written back.
@@ -115,10 +115,10 @@ namespace Clutter {
 
 		private static void OverrideApplied (GLib.GType gtype)
 		{
-			OverrideApplied (gtype, AppliedVMCallback);
+			OverrideAppliedSlot (gtype, AppliedVMCallback);
 		}
 
-		private static void OverrideApplied (GLib.GType gtype, AppliedNativeDelegate callback)
+		private static void OverrideAppliedSlot (GLib.GType gtype, AppliedNativeDelegate callback)
 		{
 			ClutterBehaviourClass class_iface = GetClassStruct (gtype, false);
 			class_iface.Applied = callback;
@@ -166,10 +166,10 @@ namespace Clutter {
 
 		private static void OverrideRemoved (GLib.GType gtype)
 		{
-			OverrideRemoved (gtype, RemovedVMCallback);
+			OverrideRemovedSlot (gtype, RemovedVMCallback);
 		}
 
-		private static void OverrideRemoved (GLib.GType gtype, RemovedNativeDelegate callback)
+		private static void OverrideRemovedSlot (GLib.GType gtype, RemovedNativeDelegate callback)
 		{
 			ClutterBehaviourClass class_iface = GetClassStruct (gtype, false);
 			class_iface.Removed = callback;

@@ -79,14 +79,14 @@ namespace Clutter {
 
 		static void OverrideValidate (GLib.GType gtype)
 		{
-			OverrideValidate (gtype, ValidateVMCallback);
+			OverrideValidateSlot (gtype, ValidateVMCallback);
 		}
 
 		/// <summary>
 		/// The class struct is read fresh without the cache, only the Validate slot is replaced,
 		/// and the whole struct is written back, so the other slots keep their current values.
 		/// </summary>
-		static void OverrideValidate (GLib.GType gtype, ValidateNativeDelegate callback)
+		static void OverrideValidateSlot (GLib.GType gtype, ValidateNativeDelegate callback)
 		{
 			ClutterIntervalClass class_iface = GetClassStruct(gtype, false);
 			class_iface.Validate = callback;
@@ -150,14 +150,14 @@ namespace Clutter {
 
 		static void OverrideComputeValue (GLib.GType gtype)
 		{
-			OverrideComputeValue (gtype, ComputeValueVMCallback);
+			OverrideComputeValueSlot (gtype, ComputeValueVMCallback);
 		}
 
 		/// <summary>
 		/// Follows the same read, patch and write-back sequence as OverrideValidate, but for the
 		/// ComputeValue slot.
 		/// </summary>
-		static void OverrideComputeValue (GLib.GType gtype, ComputeValueNativeDelegate callback)
+		static void OverrideComputeValueSlot (GLib.GType gtype, ComputeValueNativeDelegate callback)
 		{
 			ClutterIntervalClass class_iface = GetClassStruct(gtype, false);
 			class_iface.ComputeValue = callback;

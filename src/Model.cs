@@ -123,10 +123,10 @@ namespace Clutter {
 		/// </summary>
 		static void OverrideFilterChanged (GLib.GType gtype)
 		{
-			OverrideFilterChanged (gtype, FilterChangedVMCallback);
+			OverrideFilterChangedSlot (gtype, FilterChangedVMCallback);
 		}
 
-		static void OverrideFilterChanged (GLib.GType gtype, FilterChangedNativeDelegate callback)
+		static void OverrideFilterChangedSlot (GLib.GType gtype, FilterChangedNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.FilterChanged = callback;
@@ -178,10 +178,10 @@ namespace Clutter {
 
 		static void OverrideGetColumnName (GLib.GType gtype)
 		{
-			OverrideGetColumnName (gtype, GetColumnNameVMCallback);
+			OverrideGetColumnNameSlot (gtype, GetColumnNameVMCallback);
 		}
 
-		static void OverrideGetColumnName (GLib.GType gtype, GetColumnNameNativeDelegate callback)
+		static void OverrideGetColumnNameSlot (GLib.GType gtype, GetColumnNameNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.GetColumnName = callback;
@@ -236,10 +236,10 @@ namespace Clutter {
 
 		static void OverrideGetColumnType (GLib.GType gtype)
 		{
-			OverrideGetColumnType (gtype, GetColumnTypeVMCallback);
+			OverrideGetColumnTypeSlot (gtype, GetColumnTypeVMCallback);
 		}
 
-		static void OverrideGetColumnType (GLib.GType gtype, GetColumnTypeNativeDelegate callback)
+		static void OverrideGetColumnTypeSlot (GLib.GType gtype, GetColumnTypeNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.GetColumnType = callback;
@@ -285,10 +285,10 @@ namespace Clutter {
 
 		static void OverrideGetNColumns (GLib.GType gtype)
 		{
-			OverrideGetNColumns (gtype, GetNColumnsVMCallback);
+			OverrideGetNColumnsSlot (gtype, GetNColumnsVMCallback);
 		}
 
-		static void OverrideGetNColumns (GLib.GType gtype, GetNColumnsNativeDelegate callback)
+		static void OverrideGetNColumnsSlot (GLib.GType gtype, GetNColumnsNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.GetNColumns = callback;
@@ -335,10 +335,10 @@ namespace Clutter {
 
 		static void OverrideGetNRows (GLib.GType gtype)
 		{
-			OverrideGetNRows (gtype, GetNRowsVMCallback);
+			OverrideGetNRowsSlot (gtype, GetNRowsVMCallback);
 		}
 
-		static void OverrideGetNRows (GLib.GType gtype, GetNRowsNativeDelegate callback)
+		static void OverrideGetNRowsSlot (GLib.GType gtype, GetNRowsNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.GetNRows = callback;
@@ -383,10 +383,10 @@ namespace Clutter {
 
 		static void OverrideInsertRow (GLib.GType gtype)
 		{
-			OverrideInsertRow (gtype, InsertRowVMCallback);
+			OverrideInsertRowSlot (gtype, InsertRowVMCallback);
 		}
 
-		static void OverrideInsertRow (GLib.GType gtype, InsertRowNativeDelegate callback)
+		static void OverrideInsertRowSlot (GLib.GType gtype, InsertRowNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.InsertRow = callback;
@@ -432,10 +432,10 @@ namespace Clutter {
 
 		static void OverrideRemoveRow (GLib.GType gtype)
 		{
-			OverrideRemoveRow (gtype, RemoveRowVMCallback);
+			OverrideRemoveRowSlot (gtype, RemoveRowVMCallback);
 		}
 
-		static void OverrideRemoveRow (GLib.GType gtype, RemoveRowNativeDelegate callback)
+		static void OverrideRemoveRowSlot (GLib.GType gtype, RemoveRowNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.RemoveRow = callback;
@@ -477,10 +477,10 @@ namespace Clutter {
 
 		static void OverrideGetIterAtRow (GLib.GType gtype)
 		{
-			OverrideGetIterAtRow (gtype, GetIterAtRowVMCallback);
+			OverrideGetIterAtRowSlot (gtype, GetIterAtRowVMCallback);
 		}
 
-		static void OverrideGetIterAtRow (GLib.GType gtype, GetIterAtRowNativeDelegate callback)
+		static void OverrideGetIterAtRowSlot (GLib.GType gtype, GetIterAtRowNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.GetIterAtRow = callback;
@@ -525,10 +525,10 @@ namespace Clutter {
 
 		static void OverrideResort (GLib.GType gtype)
 		{
-			OverrideResort (gtype, ResortVMCallback);
+			OverrideResortSlot (gtype, ResortVMCallback);
 		}
 
-		static void OverrideResort (GLib.GType gtype, ResortNativeDelegate callback)
+		static void OverrideResortSlot (GLib.GType gtype, ResortNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.Resort = callback;
@@ -576,10 +576,10 @@ namespace Clutter {
 
 		static void OverrideRowAdded (GLib.GType gtype)
 		{
-			OverrideRowAdded (gtype, RowAddedVMCallback);
+			OverrideRowAddedSlot (gtype, RowAddedVMCallback);
 		}
 
-		static void OverrideRowAdded (GLib.GType gtype, RowAddedNativeDelegate callback)
+		static void OverrideRowAddedSlot (GLib.GType gtype, RowAddedNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.RowAdded = callback;
@@ -623,10 +623,10 @@ namespace Clutter {
 
 		static void OverrideRowChanged (GLib.GType gtype)
 		{
-			OverrideRowChanged (gtype, RowChangedVMCallback);
+			OverrideRowChangedSlot (gtype, RowChangedVMCallback);
 		}
 
-		static void OverrideRowChanged (GLib.GType gtype, RowChangedNativeDelegate callback)
+		static void OverrideRowChangedSlot (GLib.GType gtype, RowChangedNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.RowChanged = callback;
@@ -668,10 +668,10 @@ namespace Clutter {
 
 		static void OverrideRowRemoved (GLib.GType gtype)
 		{
-			OverrideRowRemoved (gtype, RowRemovedVMCallback);
+			OverrideRowRemovedSlot (gtype, RowRemovedVMCallback);
 		}
 
-		static void OverrideRowRemoved (GLib.GType gtype, RowRemovedNativeDelegate callback)
+		static void OverrideRowRemovedSlot (GLib.GType gtype, RowRemovedNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.RowRemoved = callback;
@@ -713,10 +713,10 @@ namespace Clutter {
 
 		static void OverrideSortChanged (GLib.GType gtype)
 		{
-			OverrideSortChanged (gtype, SortChangedVMCallback);
+			OverrideSortChangedSlot (gtype, SortChangedVMCallback);
 		}
 
-		static void OverrideSortChanged (GLib.GType gtype, SortChangedNativeDelegate callback)
+		static void OverrideSortChangedSlot (GLib.GType gtype, SortChangedNativeDelegate callback)
 		{
 			ClutterModelClass class_iface = GetClassStruct(gtype, false);
 			class_iface.SortChanged = callback;

@@ -19,10 +19,10 @@ namespace Clutter {
 
 		static void OverrideStageAdded (GLib.GType gtype)
 		{
-			OverrideStageAdded (gtype, StageAddedVMCallback);
+			OverrideStageAddedSlot (gtype, StageAddedVMCallback);
 		}
 
-		static void OverrideStageAdded (GLib.GType gtype, StageAddedNativeDelegate callback)
+		static void OverrideStageAddedSlot (GLib.GType gtype, StageAddedNativeDelegate callback)
 		{
 			ClutterStageManagerClass class_iface = GetClassStruct(gtype, false);
 			class_iface.StageAdded = callback;
@@ -67,10 +67,10 @@ namespace Clutter {
 
 		static void OverrideStageRemoved (GLib.GType gtype)
 		{
-			OverrideStageRemoved (gtype, StageRemovedVMCallback);
+			OverrideStageRemovedSlot (gtype, StageRemovedVMCallback);
 		}
 
-		static void OverrideStageRemoved (GLib.GType gtype, StageRemovedNativeDelegate callback)
+		static void OverrideStageRemovedSlot (GLib.GType gtype, StageRemovedNativeDelegate callback)
 		{
 			ClutterStageManagerClass class_iface = GetClassStruct(gtype, false);
 			class_iface.StageRemoved = callback;

@@ -77,10 +77,10 @@ namespace Clutter {
 
 		static void OverridePixbufChange (GLib.GType gtype)
 		{
-			OverridePixbufChange (gtype, PixbufChangeVMCallback);
+			OverridePixbufChangeSlot (gtype, PixbufChangeVMCallback);
 		}
 
-		static void OverridePixbufChange (GLib.GType gtype, PixbufChangeNativeDelegate callback)
+		static void OverridePixbufChangeSlot (GLib.GType gtype, PixbufChangeNativeDelegate callback)
 		{
 			ClutterTextureClass class_struct = GetClassStruct(gtype, false);
 			class_struct.PixbufChange = callback;
@@ -136,10 +136,10 @@ namespace Clutter {
 
 		static void OverrideLoadFinished (GLib.GType gtype)
 		{
-			OverrideLoadFinished (gtype, LoadFinishedVMCallback);
+			OverrideLoadFinishedSlot (gtype, LoadFinishedVMCallback);
 		}
 
-		static void OverrideLoadFinished (GLib.GType gtype, LoadFinishedNativeDelegate callback)
+		static void OverrideLoadFinishedSlot (GLib.GType gtype, LoadFinishedNativeDelegate callback)
 		{
 			ClutterTextureClass class_struct = GetClassStruct(gtype, false);
 			class_struct.LoadFinished = callback;
@@ -215,10 +215,10 @@ namespace Clutter {
 
 		static void OverrideSizeChange (GLib.GType gtype)
 		{
-			OverrideSizeChange (gtype, SizeChangeVMCallback);
+			OverrideSizeChangeSlot (gtype, SizeChangeVMCallback);
 		}
 
-		static void OverrideSizeChange (GLib.GType gtype, SizeChangeNativeDelegate callback)
+		static void OverrideSizeChangeSlot (GLib.GType gtype, SizeChangeNativeDelegate callback)
 		{
 			ClutterTextureClass class_struct = GetClassStruct(gtype, false);
 			class_struct.SizeChange = callback;

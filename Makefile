@@ -1,0 +1,28 @@
+# Builds the binding into build/Clutter.dll with its dll config, the native stand-ins of stubs/
+# into build/, and the NUnit tests of tests/; `make check` runs the tests on a virtual display.
+MCS = mcs
+XVFB = xvfb-run -a -s "-screen 0 1024x768x24"
+
+SOURCES = $(wildcard src/*.cs)
+TESTS = $(wildcard tests/*.cs)
+
+all: build/Clutter.dll build/Clutter.dll.config
+
+build/Clutter.dll: $(SOURCES)
+	mkdir -p build
+	$(MCS) -target:library -nowarn:0169,0414,0618,0649 -pkg:glib-sharp-2.0 -out:$@ $(SOURCES)
+
+build/Clutter.dll.config: src/Clutter.dll.config
+	mkdir -p build
+	cp $< $@
+
+build/ClutterTests.dll: all $(TESTS)
+	$(MCS) -target:library -nowarn:0618 -pkg:glib-sharp-2.0 -pkg:nunit -r:build/Clutter.dll -out:$@ $(TESTS)
+
+check: build/ClutterTests.dll
+	cd build && $(XVFB) nunit-console -nologo -noshadow ClutterTests.dll
+
+clean:
+	rm -rf build TestResult.xml
+
+.PHONY: all check clean

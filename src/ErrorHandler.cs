@@ -1,0 +1,5 @@
+namespace Clutter {
+	using System;
+
+	public delegate void ErrorHandler(object o, Clutter.ErrorArgs args);
+}

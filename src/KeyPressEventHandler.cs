@@ -1,0 +1,5 @@
+namespace Clutter {
+	using System;
+
+	public delegate void KeyPressEventHandler(object o, Clutter.KeyPressEventArgs args);
+}

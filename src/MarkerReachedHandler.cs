@@ -1,0 +1,5 @@
+namespace Clutter {
+	using System;
+
+	public delegate void MarkerReachedHandler(object o, Clutter.MarkerReachedArgs args);
+}

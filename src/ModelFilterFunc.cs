@@ -1,0 +1,5 @@
+namespace ClutterSharp {
+	using System;
+
+	public delegate bool ModelFilterFunc(Clutter.Model model, Clutter.ModelIter iter);
+}

@@ -1,0 +1,5 @@
+namespace Clutter {
+	using System;
+
+	public delegate void RemovedHandler(object o, Clutter.RemovedArgs args);
+}

@@ -1,0 +1,5 @@
+namespace Clutter {
+	using System;
+
+	public delegate void RowRemovedHandler(object o, Clutter.RowRemovedArgs args);
+}
