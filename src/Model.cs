@@ -220,9 +220,8 @@ namespace Clutter {
 			if (unmanaged == null) return null;
 
 			IntPtr __result = unmanaged (this.Handle, column);
-			// PtrToStringGFree frees the native string after copying, matching the caller-owns
-			// result of the get_column_name slot.
-			return GLib.Marshaller.PtrToStringGFree(__result);
+			// Copies without freeing: the get_column_name slot returns a string the model owns.
+			return GLib.Marshaller.Utf8PtrToString(__result);
 		}
 
 		static GetColumnTypeNativeDelegate GetColumnType_cb_delegate;
@@ -873,18 +872,18 @@ namespace Clutter {
 		public string GetColumnName(uint column) 
 		{
 			IntPtr raw_ret = clutter_model_get_column_name(Handle, column);
-			// Utf8PtrToString copies without freeing, unlike the override path, because the public
-			// getter's string stays owned by the model.
+			// Utf8PtrToString copies without freeing, as the override path does, because the
+			// public getter's string stays owned by the model.
 			string ret = GLib.Marshaller.Utf8PtrToString (raw_ret);
 			return ret;
 		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
-		static extern void clutter_model_set_types(IntPtr raw, uint n_columns, IntPtr types);
+		static extern void clutter_model_set_types(IntPtr raw, uint n_columns, IntPtr[] types);
 
 		public void SetTypes(uint n_columns, GLib.GType types) 
 		{
-			clutter_model_set_types(Handle, n_columns, types.Val);
+			clutter_model_set_types(Handle, n_columns, new IntPtr[] {types.Val});
 		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
