@@ -166,13 +166,15 @@ namespace Clutter {
 
 		/// <summary>
 		/// The native value pointer is marshalled into a managed copy of the GLib.Value before it
-		/// is passed to OnComputeValue.
+		/// is passed to OnComputeValue, and the copy is written back for native code to read.
 		/// </summary>
 		static bool ComputeValue_cb (IntPtr inst, double factor, IntPtr value)
 		{
 			try {
 				Interval __obj = GLib.Object.GetObject (inst, false) as Interval;
-				bool __result = __obj.OnComputeValue (factor, ((GLib.Value)Marshal.PtrToStructure (value, typeof (GLib.Value))));
+				GLib.Value __value = (GLib.Value)Marshal.PtrToStructure (value, typeof (GLib.Value));
+				bool __result = __obj.OnComputeValue (factor, ref __value);
+				Marshal.StructureToPtr (__value, value, false);
 				return __result;
 			} catch (Exception e) {
 				GLib.ExceptionManager.RaiseUnhandledException (e, true);
@@ -181,9 +183,9 @@ namespace Clutter {
 		}
 
 		[GLib.DefaultSignalHandler(Type=typeof(Clutter.Interval), ConnectionMethod="OverrideComputeValue")]
-		protected virtual bool OnComputeValue (double factor, GLib.Value value)
+		protected virtual bool OnComputeValue (double factor, ref GLib.Value value)
 		{
-			return InternalComputeValue (factor, value);
+			return InternalComputeValue (factor, ref value);
 		}
 
 		
@@ -193,7 +195,7 @@ namespace Clutter {
 		/// that slot is empty. The value goes through a temporary native buffer that is read back
 		/// and freed after the call.
 		/// </summary>
-		private bool InternalComputeValue (double factor, GLib.Value value)
+		private bool InternalComputeValue (double factor, ref GLib.Value value)
 		{
 			ComputeValueNativeDelegate unmanaged = GetClassStruct (GTypeExtensions.GetThresholdType (this.LookupGType ()), true).ComputeValue;
 			if (unmanaged == null) return false;
@@ -262,12 +264,19 @@ namespace Clutter {
 		static extern void clutter_interval_register_progress_func(IntPtr value_type, ClutterSharp.ProgressFuncNative func);
 
 		/// <summary>
+		/// Native code keeps the registered function for good, so each value type's wrapper is
+		/// held here until another function is registered for that type.
+		/// </summary>
+		static Hashtable progress_funcs = new Hashtable ();
+
+		/// <summary>
 		/// ProgressFuncWrapper adapts the managed ProgressFunc into a native callback, which is
 		/// then registered for the given value type.
 		/// </summary>
 		public static void RegisterProgressFunc(GLib.GType value_type, Clutter.ProgressFunc func) {
 			ClutterSharp.ProgressFuncWrapper func_wrapper = new ClutterSharp.ProgressFuncWrapper (func);
 			clutter_interval_register_progress_func(value_type.Val, func_wrapper.NativeDelegate);
+			progress_funcs [value_type] = func_wrapper;
 		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
@@ -287,7 +296,7 @@ namespace Clutter {
 		/// result is read back into the parameter before the buffer is freed. GetInitialValue,
 		/// SetFinalValue, SetInitialValue and ComputeValue follow the same pattern.
 		/// </summary>
-		public void GetFinalValue(GLib.Value value) {
+		public void GetFinalValue(ref GLib.Value value) {
 			IntPtr native_value = GLib.Marshaller.StructureToPtrAlloc (value);
 			clutter_interval_get_final_value(Handle, native_value);
 			value = ((GLib.Value)Marshal.PtrToStructure (native_value, typeof (GLib.Value)));
@@ -297,7 +306,7 @@ namespace Clutter {
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern void clutter_interval_get_initial_value(IntPtr raw, IntPtr value);
 
-		public void GetInitialValue(GLib.Value value) {
+		public void GetInitialValue(ref GLib.Value value) {
 			IntPtr native_value = GLib.Marshaller.StructureToPtrAlloc (value);
 			clutter_interval_get_initial_value(Handle, native_value);
 			value = ((GLib.Value)Marshal.PtrToStructure (native_value, typeof (GLib.Value)));
@@ -362,7 +371,7 @@ namespace Clutter {
 		/// The boolean comes straight from the native compute call, and it is captured before the
 		/// value buffer is read back and freed.
 		/// </summary>
-		public bool ComputeValue(double factor, GLib.Value value) {
+		public bool ComputeValue(double factor, ref GLib.Value value) {
 			IntPtr native_value = GLib.Marshaller.StructureToPtrAlloc (value);
 			bool raw_ret = clutter_interval_compute_value(Handle, factor, native_value);
 			bool ret = raw_ret;
