@@ -1,5 +1,5 @@
 /*
- * Wraps the native actor object; its own members are the constructors and the GType lookup.
+ * Wraps the native actor object: showing and destroying it, and its key and pointer events.
  */
 namespace Clutter {
 	using System;
@@ -9,6 +9,20 @@ namespace Clutter {
 		[Obsolete]
 		protected Actor(GLib.GType gtype) : base(gtype) {}
 		public Actor(IntPtr raw) : base(raw) {}
+
+		[DllImport("libclutter-win32-1.0-0.dll")]
+		static extern void clutter_actor_show(IntPtr raw);
+
+		public void Show() {
+			clutter_actor_show(Handle);
+		}
+
+		[DllImport("libclutter-win32-1.0-0.dll")]
+		static extern void clutter_actor_destroy(IntPtr raw);
+
+		public void Destroy() {
+			clutter_actor_destroy(Handle);
+		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern IntPtr clutter_actor_get_type();

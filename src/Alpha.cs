@@ -1,5 +1,5 @@
 /*
- * Wraps the native alpha object; its own members are the constructors and the GType lookup.
+ * Wraps the native alpha object, which maps a timeline's progress through an animation mode.
  */
 namespace Clutter {
 	using System;
@@ -9,6 +9,20 @@ namespace Clutter {
 		[Obsolete]
 		protected Alpha(GLib.GType gtype) : base(gtype) {}
 		public Alpha(IntPtr raw) : base(raw) {}
+
+		[DllImport("libclutter-win32-1.0-0.dll")]
+		static extern IntPtr clutter_alpha_new_full(IntPtr timeline, ulong mode);
+
+		/// <summary>
+		/// The mode is Clutter's animation mode number, such as 1 for linear.
+		/// </summary>
+		public Alpha (Clutter.Timeline timeline, ulong mode) : base (IntPtr.Zero)
+		{
+			if (GetType () != typeof (Alpha)) {
+				throw new InvalidOperationException ("Can't override this constructor.");
+			}
+			Raw = clutter_alpha_new_full(timeline == null ? IntPtr.Zero : timeline.Handle, mode);
+		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern IntPtr clutter_alpha_get_type();
