@@ -24,6 +24,42 @@ namespace Clutter {
 			clutter_actor_destroy(Handle);
 		}
 
+		[GLib.Signal("key-press-event")]
+		public event Clutter.KeyPressEventHandler KeyPressEvent {
+			add {
+				GLib.Signal sig = GLib.Signal.Lookup (this, "key-press-event", typeof (Clutter.KeyPressEventArgs));
+				sig.AddDelegate (value);
+			}
+			remove {
+				GLib.Signal sig = GLib.Signal.Lookup (this, "key-press-event", typeof (Clutter.KeyPressEventArgs));
+				sig.RemoveDelegate (value);
+			}
+		}
+
+		[GLib.Signal("key-release-event")]
+		public event Clutter.KeyReleaseEventHandler KeyReleaseEvent {
+			add {
+				GLib.Signal sig = GLib.Signal.Lookup (this, "key-release-event", typeof (Clutter.KeyReleaseEventArgs));
+				sig.AddDelegate (value);
+			}
+			remove {
+				GLib.Signal sig = GLib.Signal.Lookup (this, "key-release-event", typeof (Clutter.KeyReleaseEventArgs));
+				sig.RemoveDelegate (value);
+			}
+		}
+
+		[GLib.Signal("leave-event")]
+		public event Clutter.LeaveEventHandler LeaveEvent {
+			add {
+				GLib.Signal sig = GLib.Signal.Lookup (this, "leave-event", typeof (Clutter.LeaveEventArgs));
+				sig.AddDelegate (value);
+			}
+			remove {
+				GLib.Signal sig = GLib.Signal.Lookup (this, "leave-event", typeof (Clutter.LeaveEventArgs));
+				sig.RemoveDelegate (value);
+			}
+		}
+
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern IntPtr clutter_actor_get_type();
 

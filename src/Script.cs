@@ -1,5 +1,5 @@
 /*
- * Wraps the native script object; its own members are the constructors and the GType lookup.
+ * Wraps the native script object, on whose behalf scriptable objects set custom properties.
  */
 namespace Clutter {
 	using System;
@@ -9,6 +9,18 @@ namespace Clutter {
 		[Obsolete]
 		protected Script(GLib.GType gtype) : base(gtype) {}
 		public Script(IntPtr raw) : base(raw) {}
+
+		[DllImport("libclutter-win32-1.0-0.dll")]
+		static extern IntPtr clutter_script_new();
+
+		public Script () : base (IntPtr.Zero)
+		{
+			if (GetType () != typeof (Script)) {
+				CreateNativeObject (new string[0], new GLib.Value[0]);
+				return;
+			}
+			Raw = clutter_script_new();
+		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern IntPtr clutter_script_get_type();

@@ -480,11 +480,11 @@ namespace Clutter {
 		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
-		static extern bool clutter_texture_set_area_from_rgb_data(IntPtr raw, out byte data, bool has_alpha, int x, int y, int width, int height, int rowstride, int bpp, int flags, out IntPtr error);
+		static extern bool clutter_texture_set_area_from_rgb_data(IntPtr raw, byte[] data, bool has_alpha, int x, int y, int width, int height, int rowstride, int bpp, int flags, out IntPtr error);
 
-		public bool SetAreaFromRgbData(out byte data, bool has_alpha, int x, int y, int width, int height, int rowstride, int bpp, Clutter.TextureFlags flags) {
+		public bool SetAreaFromRgbData(byte[] data, bool has_alpha, int x, int y, int width, int height, int rowstride, int bpp, Clutter.TextureFlags flags) {
 			IntPtr error = IntPtr.Zero;
-			bool raw_ret = clutter_texture_set_area_from_rgb_data(Handle, out data, has_alpha, x, y, width, height, rowstride, bpp, (int) flags, out error);
+			bool raw_ret = clutter_texture_set_area_from_rgb_data(Handle, data, has_alpha, x, y, width, height, rowstride, bpp, (int) flags, out error);
 			bool ret = raw_ret;
 			if (error != IntPtr.Zero) throw new GLib.GException (error);
 			return ret;
