@@ -5,8 +5,9 @@ XVFB = xvfb-run -a -s "-screen 0 1024x768x24"
 
 SOURCES = $(wildcard src/*.cs)
 TESTS = $(wildcard tests/*.cs)
+STUBS = $(wildcard stubs/*.c)
 
-all: build/Clutter.dll build/Clutter.dll.config
+all: build/Clutter.dll build/Clutter.dll.config build/libclutter-stubs.so
 
 build/Clutter.dll: $(SOURCES)
 	mkdir -p build
@@ -15,6 +16,10 @@ build/Clutter.dll: $(SOURCES)
 build/Clutter.dll.config: src/Clutter.dll.config
 	mkdir -p build
 	cp $< $@
+
+build/libclutter-stubs.so: $(STUBS)
+	mkdir -p build
+	gcc -shared -fPIC -o $@ $(STUBS) $$(pkg-config --cflags --libs clutter-1.0)
 
 build/ClutterTests.dll: all $(TESTS)
 	$(MCS) -target:library -nowarn:0618 -pkg:glib-sharp-2.0 -pkg:nunit -r:build/Clutter.dll -out:$@ $(TESTS)

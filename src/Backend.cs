@@ -757,6 +757,17 @@ namespace Clutter {
 		/// <summary>
 		/// The native GType of the backend class, asked from the library on each read.
 		/// </summary>
+		[DllImport("libclutter-win32-1.0-0.dll")]
+		static extern IntPtr clutter_get_default_backend();
+
+		public static Clutter.Backend Default {
+			get {
+				IntPtr raw_ret = clutter_get_default_backend();
+				Clutter.Backend ret = GLib.Object.GetObject(raw_ret) as Clutter.Backend;
+				return ret;
+			}
+		}
+
 		public static GLib.GType GType {
 			get {
 				IntPtr raw_ret = clutter_backend_get_type();

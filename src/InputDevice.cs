@@ -11,6 +11,18 @@ namespace Clutter {
 		public InputDevice(IntPtr raw) : base(raw) {}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
+		static extern IntPtr clutter_get_input_device_for_id(int id);
+
+		/// <summary>
+		/// The device that Clutter knows by id, or null where it knows none.
+		/// </summary>
+		public static Clutter.InputDevice GetForId(int id) {
+			IntPtr raw_ret = clutter_get_input_device_for_id(id);
+			Clutter.InputDevice ret = raw_ret == IntPtr.Zero ? null : new Clutter.InputDevice(raw_ret);
+			return ret;
+		}
+
+		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern int clutter_input_device_get_device_id(IntPtr raw);
 
 		public int DeviceId { 
