@@ -19,7 +19,7 @@ build/Clutter.dll.config: src/Clutter.dll.config
 
 build/libclutter-stubs.so: $(STUBS)
 	mkdir -p build
-	gcc -shared -fPIC -o $@ $(STUBS) $$(pkg-config --cflags --libs clutter-1.0)
+	gcc -shared -fPIC -o $@ $(STUBS) -Wno-deprecated-declarations $$(pkg-config --cflags --libs clutter-1.0 gstreamer-1.0)
 
 build/ClutterTests.dll: all $(TESTS)
 	$(MCS) -target:library -nowarn:0618 -pkg:glib-sharp-2.0 -pkg:nunit -r:build/Clutter.dll -out:$@ $(TESTS)
