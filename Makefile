@@ -1,11 +1,13 @@
 # Builds the binding into build/Clutter.dll with its dll config, the native stand-ins of stubs/
-# into build/, and the NUnit tests of tests/; `make check` runs the tests on a virtual display.
+# into build/, and the NUnit tests of tests/; `make check` runs the tests on a virtual display,
+# and `make run` the example.
 MCS = mcs
 XVFB = xvfb-run -a -s "-screen 0 1024x768x24"
 
 SOURCES = $(wildcard src/*.cs)
 TESTS = $(wildcard tests/*.cs)
 STUBS = $(wildcard stubs/*.c)
+EXAMPLE = Example.exe ../example/image.png ../stubs/clip.ogg
 
 all: build/Clutter.dll build/Clutter.dll.config build/libclutter-stubs.so
 
@@ -24,10 +26,17 @@ build/libclutter-stubs.so: $(STUBS)
 build/ClutterTests.dll: all $(TESTS)
 	$(MCS) -target:library -nowarn:0618 -pkg:glib-sharp-2.0 -pkg:nunit -r:build/Clutter.dll -out:$@ $(TESTS)
 
+build/Example.exe: all example/Example.cs
+	$(MCS) -pkg:glib-sharp-2.0 -r:build/Clutter.dll -out:$@ example/Example.cs
+
+# Starts the example, on a virtual display where there is none.
+run: build/Example.exe
+	cd build && if [ -n "$$DISPLAY" ]; then mono $(EXAMPLE); else $(XVFB) mono $(EXAMPLE); fi
+
 check: build/ClutterTests.dll
 	cd build && $(XVFB) nunit-console -nologo -noshadow ClutterTests.dll
 
 clean:
 	rm -rf build TestResult.xml
 
-.PHONY: all check clean
+.PHONY: all run check clean
