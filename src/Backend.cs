@@ -754,9 +754,6 @@ namespace Clutter {
 			}
 		}
 
-		/// <summary>
-		/// The native GType of the backend class, asked from the library on each read.
-		/// </summary>
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern IntPtr clutter_get_default_backend();
 
@@ -768,6 +765,9 @@ namespace Clutter {
 			}
 		}
 
+		/// <summary>
+		/// The native GType of the backend class, asked from the library on each read.
+		/// </summary>
 		public static GLib.GType GType {
 			get {
 				IntPtr raw_ret = clutter_backend_get_type();
