@@ -34,7 +34,7 @@ namespace Clutter {
 			int cnt_types = types == null ? 0 : types.Length;
 			IntPtr[] native_types = new IntPtr [cnt_types];
 			for (int i = 0; i < cnt_types; i++)
-				native_types [i] = ((GLib.GType) (types [i])).Val;
+				native_types [i] = types [i].Val;
 			int cnt_names = names == null ? 0 : names.Length;
 			IntPtr[] native_names = new IntPtr [cnt_names];
 			for (int i = 0; i < cnt_names; i++)

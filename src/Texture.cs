@@ -30,7 +30,7 @@ namespace Clutter {
 			if (GetType () != typeof (Texture)) {
 				throw new InvalidOperationException ("Can't override this constructor.");
 			}
-			Raw = clutter_texture_new_from_actor(actor == null ? IntPtr.Zero : ((actor == null) ? IntPtr.Zero : ((Clutter.Actor) actor).Handle));
+			Raw = clutter_texture_new_from_actor(actor == null ? IntPtr.Zero : actor.Handle);
 		}
 
 		[DllImport("libclutter-win32-1.0-0.dll")]
@@ -541,7 +541,7 @@ namespace Clutter {
 		public void SetCustomProperty(Clutter.Script script, string name, GLib.Value value) {
 			IntPtr native_name = GLib.Marshaller.StringToPtrGStrdup (name);
 			IntPtr native_value = GLib.Marshaller.StructureToPtrAlloc (value);
-			clutter_scriptable_set_custom_property(Handle, script == null ? IntPtr.Zero : ((script == null) ? IntPtr.Zero : ((Clutter.Script) script).Handle), native_name, native_value);
+			clutter_scriptable_set_custom_property(Handle, script == null ? IntPtr.Zero : script.Handle, native_name, native_value);
 			GLib.Marshaller.Free (native_name);
 			value = (GLib.Value) Marshal.PtrToStructure (native_value, typeof (GLib.Value));
 			Marshal.FreeHGlobal (native_value);
@@ -607,7 +607,7 @@ namespace Clutter {
 
 	private static void OverrideClassStruct (GLib.GType gtype, ClutterTextureClass class_struct)
 	{
-		IntPtr raw = new IntPtr (GTypeExtensions.GetClassPtr (gtype).ToInt64 () + (long) class_offset);
+		IntPtr raw = new IntPtr (GTypeExtensions.GetClassPtr (gtype).ToInt64 () + class_offset);
 		Marshal.StructureToPtr (class_struct, raw, false);
 	}
 #endregion
