@@ -768,7 +768,7 @@ namespace Clutter {
 		/// <summary>
 		/// The native GType of the backend class, asked from the library on each read.
 		/// </summary>
-		public static GLib.GType GType {
+		public static new GLib.GType GType {
 			get {
 				IntPtr raw_ret = clutter_backend_get_type();
 				GLib.GType ret = new GLib.GType(raw_ret);

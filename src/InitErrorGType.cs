@@ -11,7 +11,7 @@ namespace Clutter {
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern IntPtr clutter_init_error_get_type();
 
-		public static new GLib.GType GType {
+		public static GLib.GType GType {
 			get {
 				IntPtr raw_ret = clutter_init_error_get_type();
 				GLib.GType ret = new GLib.GType(raw_ret);

@@ -73,13 +73,13 @@ namespace Clutter {
 			}
 		}
 
-		public static new Clutter.StageWindow GetObject (IntPtr handle, bool owned)
+		public static Clutter.StageWindow GetObject (IntPtr handle, bool owned)
 		{
 			GLib.Object obj = GLib.Object.GetObject (handle, owned);
 			return GetObject (obj);
 		}
 
-		public static new Clutter.StageWindow GetObject (GLib.Object obj)
+		public static Clutter.StageWindow GetObject (GLib.Object obj)
 		{
 			if (obj == null) 
 				return null; 

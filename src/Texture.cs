@@ -518,7 +518,7 @@ namespace Clutter {
 		[DllImport("libclutter-win32-1.0-0.dll")]
 		static extern int clutter_texture_error_quark();
 
-		public static new int ErrorQuark() {
+		public static int ErrorQuark() {
 			int raw_ret = clutter_texture_error_quark();
 			int ret = raw_ret;
 			return ret;
