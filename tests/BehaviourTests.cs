@@ -59,18 +59,18 @@ namespace Clutter.Tests {
 		}
 
 		class RecordingBehaviour : Behaviour {
-			public Actor Applied, Removed;
+			public Actor AppliedActor, RemovedActor;
 			public List<double> Alphas = new List<double> ();
 
 			protected override void OnApplied (Actor actor)
 			{
-				Applied = actor;
+				AppliedActor = actor;
 				base.OnApplied (actor);
 			}
 
 			protected override void OnRemoved (Actor actor)
 			{
-				Removed = actor;
+				RemovedActor = actor;
 				base.OnRemoved (actor);
 			}
 
@@ -86,7 +86,7 @@ namespace Clutter.Tests {
 			Stage stage = new Stage ();
 			RecordingBehaviour behaviour = new RecordingBehaviour ();
 			behaviour.Apply (stage);
-			Assert.AreEqual (stage.Handle, behaviour.Applied.Handle);
+			Assert.AreEqual (stage.Handle, behaviour.AppliedActor.Handle);
 			// The base call reached Clutter, which counts the actor.
 			Assert.AreEqual (1, behaviour.NActors);
 			Timeline timeline;
@@ -95,7 +95,7 @@ namespace Clutter.Tests {
 			Assert.That (behaviour.Alphas.Count, Is.GreaterThan (1));
 			Assert.That (behaviour.Alphas [behaviour.Alphas.Count - 1], Is.GreaterThan (behaviour.Alphas [0]));
 			behaviour.Remove (stage);
-			Assert.AreEqual (stage.Handle, behaviour.Removed.Handle);
+			Assert.AreEqual (stage.Handle, behaviour.RemovedActor.Handle);
 			stage.Destroy ();
 		}
 
