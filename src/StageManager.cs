@@ -32,8 +32,8 @@ namespace Clutter {
 		static void StageAdded_cb (IntPtr inst, IntPtr stage)
 		{
 			try {
-				StageManager inst_that = GLib.Object.GetObject (inst, false) as StageManager;
-				inst_that.OnStageAdded (GLib.Object.GetObject(stage) as Clutter.Stage);
+				StageManager __obj = GLib.Object.GetObject (inst, false) as StageManager;
+				__obj.OnStageAdded (GLib.Object.GetObject(stage) as Clutter.Stage);
 			} catch (Exception e) {
 				GLib.ExceptionManager.RaiseUnhandledException (e, false);
 			}
@@ -80,8 +80,8 @@ namespace Clutter {
 		static void StageRemoved_cb (IntPtr inst, IntPtr stage)
 		{
 			try {
-				StageManager inst_that = GLib.Object.GetObject (inst, false) as StageManager;
-				inst_that.OnStageRemoved (GLib.Object.GetObject(stage) as Clutter.Stage);
+				StageManager __obj = GLib.Object.GetObject (inst, false) as StageManager;
+				__obj.OnStageRemoved (GLib.Object.GetObject(stage) as Clutter.Stage);
 			} catch (Exception e) {
 				GLib.ExceptionManager.RaiseUnhandledException (e, false);
 			}
