@@ -203,7 +203,7 @@ namespace Clutter {
 
 		/// <summary>
 		/// Cache of class structs keyed by GType, filled lazily by GetClassStruct when use_cache is
-		/// true; the shown code never updates an entry, so a cached struct reflects the slots at
+		/// true; no entry is ever updated, so a cached struct reflects the slots at
 		/// first read.
 		/// </summary>
 		static Hashtable class_structs;
